@@ -366,30 +366,25 @@ namespace CYVOLOR
 
         private void btnSave_Click(object sender, EventArgs e)
         {
-            SaveFileDialog dlg = new SaveFileDialog();
-            dlg.Filter = "CYVOLOR programs (*.cyv)|*.cyv";
-            if (dlg.ShowDialog(this) == DialogResult.OK)
-            {
-                try
-                {
-                    SaveProgram(dlg.FileName);
-                }
-                catch (Exception ex)
-                {
-                    Program.ErrorShow(ex);
-                }
-            }
+            RunFileDialog(new SaveFileDialog(), SaveProgram);
         }
 
         private void btnOpen_Click(object sender, EventArgs e)
         {
-            OpenFileDialog dlg = new OpenFileDialog();
+            RunFileDialog(new OpenFileDialog(), OpenProgram);
+        }
+
+        /// <summary>
+        /// Asks for a program file and acts on it; an error is shown and the program stays.
+        /// </summary>
+        private void RunFileDialog(FileDialog dlg, Action<string> act)
+        {
             dlg.Filter = "CYVOLOR programs (*.cyv)|*.cyv|All files (*.*)|*.*";
             if (dlg.ShowDialog(this) == DialogResult.OK)
             {
                 try
                 {
-                    OpenProgram(dlg.FileName);
+                    act(dlg.FileName);
                 }
                 catch (Exception ex)
                 {
