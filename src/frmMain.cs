@@ -125,8 +125,8 @@ namespace CYVOLOR
             AddRow(pnlSteps, Btn("If", btnIf_Click), Btn("Else", btnElse_Click), Btn("End If", btnEndIf_Click), Btn("Loop While", btnLoopWhile_Click));
             AddRow(pnlSteps, Lbl("Loop times (0 = forever)"), nudLoopCount, Btn("Loop", btnLoop_Click), Btn("End Loop", btnEndLoop_Click), Btn("End", btnEnd_Click));
             AddRow(pnlSteps, Btn("Undo", btnUndo_Click), Btn("Open", btnOpen_Click), Btn("Save", btnSave_Click), Btn("Options", btnOptions_Click), Btn("Download", btnDownload_Click));
-            // The reset button condition's description carries the presses and the comparison.
             cboCompare.Width = 160;
+            // The reset button condition's description carries the presses and the comparison.
             cboCompare.SelectedIndexChanged += FillConditions;
             nudPresses.ValueChanged += FillConditions;
             ApplySettings();
@@ -360,7 +360,8 @@ namespace CYVOLOR
                 opened = (List<SCommand>)new BinaryFormatter().Deserialize(fs);
             }
             undoList.Push(myProgram);
-            myProgram = new CommandList(opened);
+            myProgram = new CommandList();
+            myProgram.myCommands = opened;
             ListProgram();
         }
 
