@@ -61,64 +61,70 @@ namespace CYVOLOR
 				// blank line never reaches Substring.
 				if(tstr.Length > 2)
 				{
-					switch(tstr.Substring(0, 2))
-					{
-						case "LL":
-							{
-								// Convert.ToInt32 throws on a non-numeric value; nothing here
-								// catches it, so the exception leaves LoadApplicationSettings.
-								LeftLightT = Convert.ToInt32(tstr.Substring(2));
-								break;
-							}
-						case "LR":
-							{
-								RightLightT = Convert.ToInt32(tstr.Substring(2));
-								break;
-							}
-						case "LC":
-							{
-								CenterLightT = Convert.ToInt32(tstr.Substring(2));
-								break;
-							}
-						case "MT":
-							{
-								// Only the exact text "0" turns a switch off; any other value,
-								// such as "false" or " 0", turns it on.
-								if(tstr.Substring(2) == "0")
+					// A light value that is not a number shows the error; that field keeps its value and
+					// the lines after it are still read.
+					try{
+						switch(tstr.Substring(0, 2))
+						{
+							case "LL":
 								{
-									EnableAdvancedMotor = false;
+									LeftLightT = Convert.ToInt32(tstr.Substring(2));
+									break;
 								}
-								else
+							case "LR":
 								{
-									EnableAdvancedMotor = true;
+									RightLightT = Convert.ToInt32(tstr.Substring(2));
+									break;
 								}
-								break;
-							}
-                        case "CN":
-                            {
-                                if (tstr.Substring(2) == "0")
+							case "LC":
+								{
+									CenterLightT = Convert.ToInt32(tstr.Substring(2));
+									break;
+								}
+							case "MT":
+								{
+									// Only the exact text "0" turns a switch off; any other value,
+									// such as "false" or " 0", turns it on.
+									if(tstr.Substring(2) == "0")
+									{
+										EnableAdvancedMotor = false;
+									}
+									else
+									{
+										EnableAdvancedMotor = true;
+									}
+									break;
+								}
+                            case "CN":
                                 {
-                                    EnableAdvancedCond = false;
+                                    if (tstr.Substring(2) == "0")
+                                    {
+                                        EnableAdvancedCond = false;
+                                    }
+                                    else
+                                    {
+                                        EnableAdvancedCond = true;
+                                    }
+                                    break;
                                 }
-                                else
-                                {
-                                    EnableAdvancedCond = true;
-                                }
-                                break;
-                            }
-                        case "ED":
-							{
-								if(tstr.Substring(2) == "0")
+                            case "ED":
 								{
-									EnableEditMode = false;
+									if(tstr.Substring(2) == "0")
+									{
+										EnableEditMode = false;
+									}
+									else
+									{
+										EnableEditMode = true;
+									}
+									break;
 								}
-								else
-								{
-									EnableEditMode = true;
-								}
-								break;
-							}
 
+						}
+					}
+					catch (Exception ex)
+					{
+						ErrorShow(ex);
 					}
 				}
 			}

@@ -629,6 +629,7 @@ namespace CYVOLOR
                  // below finds nothing.
                  MessageBox.Show(e_su.Message, e_su.Source, MessageBoxButtons.OK);
              }
+             SI_Proc.Dispose();
 
              //parse the output
              int foundidx = ToParse.IndexOf("BASIC Stamp 2");

@@ -436,6 +436,7 @@ namespace CYVOLOR
                 string said = DL_Proc.StandardOutput.ReadToEnd();
                 DL_Proc.WaitForExit();
                 string result = DL_Proc.ExitCode == 0 ? "The program was downloaded." : "The download failed.";
+                DL_Proc.Dispose();
                 MessageBox.Show(result + "\n" + said, "CYVOLOR", MessageBoxButtons.OK);
             }
             catch (Exception ex)

@@ -43,6 +43,28 @@ namespace CYVOLOR.Tests
             }
         }
 
+        /// <summary>
+        /// Runs the action, closing each message box it shows as a user's OK does; returns how many.
+        /// </summary>
+        private static int AnswerMessages(Action act)
+        {
+            int shown = 0;
+            using (Timer t = new Timer { Interval = 100 })
+            {
+                t.Tick += delegate
+                {
+                    foreach (Form box in Application.OpenForms.Cast<Form>().ToArray())
+                    {
+                        box.Close();
+                        shown++;
+                    }
+                };
+                t.Start();
+                act();
+            }
+            return shown;
+        }
+
         private static string[] Listed(frmMain f)
         {
             return f.lstProgram.Items.Cast<string>().ToArray();
@@ -66,6 +88,9 @@ namespace CYVOLOR.Tests
             Assert.False(Program.EnableEditMode);
             Assert.True(Program.EnableAdvancedMotor);
             Assert.True(Program.EnableAdvancedCond);
+            File.WriteAllLines(Program.ConfigPath, new[] { "LLabc", "LC500" });
+            Assert.Equal(1, AnswerMessages(Program.LoadApplicationSettings));
+            Assert.Equal(new[] { 100, 500 }, new[] { Program.LeftLightT, Program.CenterLightT });
         }
 
         [Fact]
