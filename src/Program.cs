@@ -153,34 +153,34 @@ namespace CYVOLOR
 			w.WriteLine("LL" + LeftLightT.ToString());
 			w.WriteLine("LC" + CenterLightT.ToString());
 			w.WriteLine("LR" + RightLightT.ToString());
-			int rrr = 0;
+			int onoff = 0;
 			if(EnableEditMode)
 			{
-				rrr = 1;
+				onoff = 1;
 			}
 			else
 			{
-				rrr = 0;
+				onoff = 0;
 			}
-			w.WriteLine("ED" + rrr.ToString());
+			w.WriteLine("ED" + onoff.ToString());
             if (EnableAdvancedMotor)
             {
-                rrr = 1;
+                onoff = 1;
             }
             else
             {
-                rrr = 0;
+                onoff = 0;
             }
-			w.WriteLine("MT" + rrr.ToString());
+			w.WriteLine("MT" + onoff.ToString());
             if (EnableAdvancedCond)
             {
-                rrr = 1;
+                onoff = 1;
             }
             else
             {
-                rrr = 0;
+                onoff = 0;
             }
-			w.WriteLine("CN" + rrr.ToString());
+			w.WriteLine("CN" + onoff.ToString());
 			w.Flush();
 			w.Close();
 		}
