@@ -397,61 +397,61 @@ namespace CYVOLOR
             }
             public string SpitBasic()
             {
-                string stc;
+                string condcode;
                 switch (CType)
                 {
                     case ConditionTypes.EitherLine:
-                        stc = "line_left OR line_right";
+                        condcode = "line_left OR line_right";
                         break;
 
                     case ConditionTypes.BothLine:
-                        stc = "line_left AND line_right";
+                        condcode = "line_left AND line_right";
                         break;
 
                     case ConditionTypes.LeftLine:
-                        stc = "line_left";
+                        condcode = "line_left";
                         break;
 
                     case ConditionTypes.RightLine:
-                        stc = "line_right";
+                        condcode = "line_right";
                         break;
 
                     case ConditionTypes.NoLine:
-                        stc = "(line_left = 0) AND (line_right = 0)";
+                        condcode = "(line_left = 0) AND (line_right = 0)";
                         break;
 
                     case ConditionTypes.EitherObs:
-                        stc = "object_left OR object_right";
+                        condcode = "object_left OR object_right";
                         break;
 
                     case ConditionTypes.BothObs:
-                        stc = "object_left AND object_right";
+                        condcode = "object_left AND object_right";
                         break;
 
                     case ConditionTypes.LeftObs:
-                        stc = "object_left";
+                        condcode = "object_left";
                         break;
 
                     case ConditionTypes.RightObs:
-                        stc = "object_right";
+                        condcode = "object_right";
                         break;
 
                     case ConditionTypes.NoObs:
-                        stc = "(object_left = 0) AND (object_right = 0)";
+                        condcode = "(object_left = 0) AND (object_right = 0)";
                         break;
 
                     case ConditionTypes.NoStall:
-                        stc = "Stall = 0";
+                        condcode = "Stall = 0";
                         break;
 
                     case ConditionTypes.YesStall:
-                        stc = "Stall = 1";
+                        condcode = "Stall = 1";
                         break;
 
                     case ConditionTypes.Toss:
                         // True for values above 32768, so the toss comes up heads close to half
                         // the time.
-                        stc = "CoinFlip > 32768";
+                        condcode = "CoinFlip > 32768";
                         break;
 
                     case ConditionTypes.Reset:
@@ -474,42 +474,42 @@ namespace CYVOLOR
                         }
                         // Compares with one less than the count the user entered, while the
                         // description shows the count as entered; 3 presses gives ResetCount >= 2.
-                        stc = "ResetCount " + compar + (Args[0] - 1);
+                        condcode = "ResetCount " + compar + (Args[0] - 1);
                         break;
 
                     case ConditionTypes.LightLeft:
                         // The limit is 10000 minus the stored threshold, so a higher threshold
                         // gives a lower limit; 3000 gives light_left_value < 7000.
-                        stc = "light_left_value < " + (10000 - Program.LeftLightT);
+                        condcode = "light_left_value < " + (10000 - Program.LeftLightT);
                         break;
 
                     case ConditionTypes.LightAhead:
-                        stc = "light_center_value < " + (10000 - Program.CenterLightT);
+                        condcode = "light_center_value < " + (10000 - Program.CenterLightT);
                         break;
 
                     case ConditionTypes.LightRight:
-                        stc = "light_right_value < " + (10000 - Program.RightLightT);
+                        condcode = "light_right_value < " + (10000 - Program.RightLightT);
                         break;
 
                     case ConditionTypes.LightAll3:
-                        stc = "light_left_value < " + (10000 - Program.LeftLightT) + " AND light_center_value < " + (10000 - Program.CenterLightT) + " AND light_right_value < " + (10000 - Program.RightLightT);
+                        condcode = "light_left_value < " + (10000 - Program.LeftLightT) + " AND light_center_value < " + (10000 - Program.CenterLightT) + " AND light_right_value < " + (10000 - Program.RightLightT);
                         break;
 
                     case ConditionTypes.LightAny1:
-                        stc = "light_left_value < " + (10000 - Program.LeftLightT) + " OR light_center_value < " + (10000 - Program.CenterLightT) + " OR light_right_value < " + (10000 - Program.RightLightT);
+                        condcode = "light_left_value < " + (10000 - Program.LeftLightT) + " OR light_center_value < " + (10000 - Program.CenterLightT) + " OR light_right_value < " + (10000 - Program.RightLightT);
                         break;
 
                     case ConditionTypes.LightNo:
                         // The exact opposite of LightAny1: each reading is at or above its limit.
-                        stc = "light_left_value >= " + (10000 - Program.LeftLightT) + " AND light_center_value >= " + (10000 - Program.CenterLightT) + " AND light_right_value >= " + (10000 - Program.RightLightT);
+                        condcode = "light_left_value >= " + (10000 - Program.LeftLightT) + " AND light_center_value >= " + (10000 - Program.CenterLightT) + " AND light_right_value >= " + (10000 - Program.RightLightT);
                         break;
 
                     // Unknown condition types give an empty test, which makes the IF text invalid.
                     default:
-                        stc = "";
+                        condcode = "";
                         break;
                 }
-                return stc;
+                return condcode;
             }
 
             //spit an english description
