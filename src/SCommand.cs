@@ -624,10 +624,10 @@ namespace CYVOLOR
                  ToParse = SI_Proc.StandardOutput.ReadToEnd();
                  SI_Proc.WaitForExit();
              }
-             catch (Exception e_su) {
+             catch (Exception ex) {
                  // When the run fails the error is shown and ToParse stays empty, so the search
                  // below finds nothing.
-                 MessageBox.Show(e_su.Message, e_su.Source, MessageBoxButtons.OK);
+                 MessageBox.Show(ex.Message, ex.Source, MessageBoxButtons.OK);
              }
              SI_Proc.Dispose();
 
