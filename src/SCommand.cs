@@ -608,13 +608,12 @@ namespace CYVOLOR
         {
             //create command args for to execute bstc
              string COMPort = "";
-             string SIArgs = "/Identify /NoPrompts";
              Process SI_Proc;
              SI_Proc = new Process();
              SI_Proc.StartInfo.UseShellExecute = false;
              SI_Proc.StartInfo.RedirectStandardOutput = true;
              SI_Proc.StartInfo.FileName = StmpPath;
-             SI_Proc.StartInfo.Arguments = SIArgs;
+             SI_Proc.StartInfo.Arguments = "/Identify /NoPrompts";
 
              string ToParse = "";
              try {
