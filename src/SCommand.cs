@@ -626,7 +626,7 @@ namespace CYVOLOR
              catch (Exception ex) {
                  // When the run fails the error is shown and ToParse stays empty, so the search
                  // below finds nothing.
-                 MessageBox.Show(ex.Message, ex.Source, MessageBoxButtons.OK);
+                 Program.ErrorShow(ex);
              }
              SI_Proc.Dispose();
 
